@@ -57,6 +57,15 @@ public class PushServiceTests(VivoPushServerFixture fixture) : IClassFixture<Viv
     }
 
     [Fact]
+    public async Task SendAsync_NotificationWithoutExtras_IsSent()
+    {
+        var result = await CreateService().SendAsync(new UnifiedPushMessage { Title = "标题", Body = "内容", DeviceToken = KnownRegId, Extras = null! });
+
+        Assert.True(result.Success, result.ErrorMessage);
+        Assert.Equal("/message/send", _requests.Last().Path);
+    }
+
+    [Fact]
     public async Task SendAsync_SeveralDevices_UnknownTokenInFailedDevices()
     {
         var result = await CreateService().SendAsync(new UnifiedPushMessage { Title = "标题", Body = "内容", DeviceTokens = [KnownRegId, "unknown-regid"] });

@@ -387,13 +387,13 @@ namespace RenneVik.PushMessage.Vivo.Service
                     }
 
                     // 振动和灯光设置
-                    if (message.Extras.ContainsKey("vibrate") &&
+                    if (message.Extras?.ContainsKey("vibrate") == true &&
                         Convert.ToBoolean(message.Extras["vibrate"]))
                     {
                         config["vibrate"] = true;
                     }
 
-                    if (message.Extras.ContainsKey("lights") &&
+                    if (message.Extras?.ContainsKey("lights") == true &&
                         Convert.ToBoolean(message.Extras["lights"]))
                     {
                         config["lights"] = true;
