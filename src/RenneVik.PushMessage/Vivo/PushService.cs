@@ -225,18 +225,17 @@ namespace RenneVik.PushMessage.Vivo.Service
         {
             try
             {
-                var config = _config;
-                if (string.IsNullOrWhiteSpace(config.AppId))
+                if (string.IsNullOrWhiteSpace(_config.AppId))
                 {
                     _logger.LogError("获取vivo认证令牌失败：应用ID未配置");
                     return null;
                 }
-                if (string.IsNullOrWhiteSpace(config.AppKey))
+                if (string.IsNullOrWhiteSpace(_config.AppKey))
                 {
                     _logger.LogError("获取vivo认证令牌失败：应用Key未配置");
                     return null;
                 }
-                if (string.IsNullOrWhiteSpace(config.AppSecret))
+                if (string.IsNullOrWhiteSpace(_config.AppSecret))
                 {
                     _logger.LogError("获取vivo认证令牌失败：应用密钥未配置");
                     return null;
@@ -244,10 +243,10 @@ namespace RenneVik.PushMessage.Vivo.Service
                 // 当前时间戳(毫秒)
                 var timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString();
                 // 按 AppId、AppKey、时间戳、AppSecret 顺序拼接
-                var paramString = $"{config.AppId}{config.AppKey}{timestamp}{config.AppSecret}";
+                var paramString = $"{_config.AppId}{_config.AppKey}{timestamp}{_config.AppSecret}";
                 // 使用标准MD5摘要计算，转换为小写十六进制
                 var signature = GenerateMd5(paramString).ToLower();
-                var authRequest = new { app_id = config.AppId, app_key = config.AppKey, timestamp, sign = signature };
+                var authRequest = new { app_id = _config.AppId, app_key = _config.AppKey, timestamp, sign = signature };
                 // 使用 HTTP 服务获取token
                 var response = await _service.GetTokenAsync(authRequest, cancellationToken);
                 if (response.IsSuccessStatusCode)
